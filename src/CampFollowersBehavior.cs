@@ -212,8 +212,7 @@ namespace CampFollowers
             // The callback runs when the screen closes and merges changes back.
             InventoryManager.OpenScreenAsTrade(townItemsCopy, town.Town, InventoryManager.InventoryCategoryType.None, () =>
             {
-                // The bound stops one short of the end, so the last element is never checked.
-                for (int i = 0; i < townItems.Count - 1; i++)
+                for (int i = 0; i < townItems.Count; i++)
                 {
                     ItemRosterElement item = townItems[i];
                     ItemObject item1 = item.EquipmentElement.Item;
