@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.GameMenus;
 using TaleWorlds.Core;
-using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
 
 namespace CampFollowers.Example
@@ -26,14 +25,15 @@ namespace CampFollowers.Example
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                Run(campaign, line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                if (!Run(campaign, line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+                {
+                    Console.WriteLine("That can't be done now.");
+                }
+
                 Print(campaign);
             }
         }
 
-        /// <summary>
-        /// Creates the entry class that SubModule.xml names, from the DLL it names.
-        /// </summary>
         public static MBSubModuleBase LoadSubModule()
         {
             XElement subModule = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "SubModule.xml")).Root.Element("SubModules").Element("SubModule");
@@ -41,10 +41,6 @@ namespace CampFollowers.Example
             return (MBSubModuleBase)Activator.CreateInstance(assembly.GetType(subModule.Element("SubModuleClassType").Attribute("value").Value));
         }
 
-        /// <summary>
-        /// The player's party of 12 men in an army led by another clan's lord, whose clan owns a
-        /// town; the game's menus that the module adds to.
-        /// </summary>
         public static Campaign CreateWorld()
         {
             Campaign campaign = new Campaign();
@@ -55,7 +51,7 @@ namespace CampFollowers.Example
             ItemObject grain = new ItemObject("grain") { IsFood = true, IsTradeGood = true };
             CultureObject culture = new CultureObject();
             Clan lordClan = new Clan();
-            MobileParty lordParty = new MobileParty { LeaderHero = new Hero { Culture = culture }, ActualClan = lordClan, Position2D = new Vec2(10, 10) };
+            MobileParty lordParty = new MobileParty { LeaderHero = new Hero { Culture = culture }, ActualClan = lordClan };
             lordParty.Army = new Army { LeaderParty = lordParty };
 
             MobileParty mainParty = new MobileParty { LeaderHero = new Hero { Gold = 1000, Culture = culture }, ActualClan = new Clan(), Army = lordParty.Army };
@@ -73,50 +69,35 @@ namespace CampFollowers.Example
             return campaign;
         }
 
-        private static void Run(Campaign campaign, string[] words)
+        /// <summary>
+        /// Carries out one command; false when it can't be done now.
+        /// </summary>
+        private static bool Run(Campaign campaign, string[] words)
         {
+            int.TryParse(words.LastOrDefault(), out int number);
             ItemRoster offer = InventoryManager.TradeRoster;
             ItemRoster party = campaign.MainParty.ItemRoster;
-            if (offer != null && words.Length == 1 && words[0] == "done")
+            string command = words.Length == 3 ? words[0] : string.Join(" ", words);
+            if (offer != null && command == "done")
             {
                 InventoryManager.CloseScreen();
-                foreach (Settlement town in campaign.Settlements.Where(s => s.IsTown))
-                {
-                    Console.WriteLine("Town stock: " + Describe(town.ItemRoster));
-                }
+                Console.WriteLine("Town stock: " + string.Join("; ", campaign.Settlements.Where(s => s.IsTown).Select(s => Describe(s.ItemRoster))));
+                return true;
             }
-            else if (offer != null && words.Length == 3 && (words[0] == "buy" || words[0] == "sell") && int.TryParse(words[2], out int amount))
+
+            if (offer != null && (command == "buy" || command == "sell"))
             {
-                bool moved = words[0] == "buy" ? InventoryManager.MoveItem(offer, party, words[1], amount) : InventoryManager.MoveItem(party, offer, words[1], amount);
-                if (!moved)
-                {
-                    Console.WriteLine("Not that many " + words[1] + " to " + words[0] + ".");
-                }
+                return command == "buy" ? InventoryManager.MoveItem(offer, party, words[1], number) : InventoryManager.MoveItem(party, offer, words[1], number);
             }
-            else if (offer != null)
-            {
-                Console.WriteLine("The trade screen takes: buy ITEM N, sell ITEM N, done");
-            }
-            else if (words.Length == 1 && words[0] == "day")
+
+            if (offer == null && command == "day")
             {
                 campaign.DailyTick();
+                return true;
             }
-            else if (words.Length == 1 && int.TryParse(words[0], out int number) && number >= 1 && number <= ShownOptions(campaign).Count)
-            {
-                if (!ShownOptions(campaign)[number - 1].Pick())
-                {
-                    Console.WriteLine("That option can't be picked now.");
-                }
-            }
-            else
-            {
-                Console.WriteLine("Commands: the number of a shown option, or day");
-            }
-        }
 
-        private static List<GameMenuOption> ShownOptions(Campaign campaign)
-        {
-            return campaign.CurrentMenu == null ? new List<GameMenuOption>() : campaign.CurrentMenu.MenuOptions.Where(option => option.Show() != null).ToList();
+            List<GameMenuOption> shown = campaign.CurrentMenu?.MenuOptions.Where(option => option.Show() != null).ToList() ?? new List<GameMenuOption>();
+            return offer == null && command == number.ToString() && number > 0 && number <= shown.Count && shown[number - 1].Pick();
         }
 
         private static void Print(Campaign campaign)
@@ -141,7 +122,7 @@ namespace CampFollowers.Example
             Console.WriteLine("Gold: " + Hero.MainHero.Gold + ", morale: " + campaign.MainParty.RecentEventsMorale);
         }
 
-        private static string Describe(ItemRoster roster)
+        public static string Describe(ItemRoster roster)
         {
             return string.Join(", ", roster.Select(element => element.EquipmentElement.Item.StringId + " x" + element.Amount));
         }

@@ -1,6 +1,5 @@
 // Stand-in for the game's TaleWorlds.* API, written from this module's calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TaleWorlds.CampaignSystem.GameMenus;
@@ -9,13 +8,8 @@ using TaleWorlds.Library;
 
 namespace TaleWorlds.CampaignSystem
 {
-    /// <summary>
-    /// The campaign game: its world, menus and events. Game.Start makes it the current one.
-    /// </summary>
     public class Campaign : GameType
     {
-        private readonly CampaignEvents _events = new CampaignEvents();
-
         public static Campaign Current { get; private set; }
 
         public GameMenuManager GameMenuManager { get; } = new GameMenuManager();
@@ -23,7 +17,7 @@ namespace TaleWorlds.CampaignSystem
         public List<Settlement> Settlements { get; } = new List<Settlement>();
         public MobileParty MainParty { get; set; }
 
-        internal CampaignEvents Events => _events;
+        internal CampaignEvents Events { get; } = new CampaignEvents();
 
         internal void Start(CampaignGameStarter starter)
         {
@@ -36,12 +30,12 @@ namespace TaleWorlds.CampaignSystem
 
         public void Tick(float dt)
         {
-            _events.Tick.Invoke(dt);
+            Events.Tick.Invoke(dt);
         }
 
         public void DailyTick()
         {
-            _events.DailyTick.Invoke();
+            Events.DailyTick.Invoke(0);
         }
     }
 
@@ -67,16 +61,20 @@ namespace TaleWorlds.CampaignSystem
     }
 
     /// <summary>
-    /// An event whose listeners are kept by owner; a listener may clear its owner's listeners
-    /// while the event runs it.
+    /// A listener may clear its owner's listeners while the event runs it.
     /// </summary>
-    public class CampaignEvent<T>
+    public class CampaignEvent
     {
-        private readonly List<KeyValuePair<object, Action<T>>> _listeners = new List<KeyValuePair<object, Action<T>>>();
+        private readonly List<KeyValuePair<object, Action<float>>> _listeners = new List<KeyValuePair<object, Action<float>>>();
 
-        public void AddNonSerializedListener(object owner, Action<T> action)
+        public void AddNonSerializedListener(object owner, Action<float> action)
         {
-            _listeners.Add(new KeyValuePair<object, Action<T>>(owner, action));
+            _listeners.Add(new KeyValuePair<object, Action<float>>(owner, action));
+        }
+
+        public void AddNonSerializedListener(object owner, Action action)
+        {
+            AddNonSerializedListener(owner, dt => action());
         }
 
         public void ClearListeners(object owner)
@@ -84,37 +82,21 @@ namespace TaleWorlds.CampaignSystem
             _listeners.RemoveAll(listener => listener.Key == owner);
         }
 
-        internal void Invoke(T arg)
+        internal void Invoke(float dt)
         {
-            foreach (KeyValuePair<object, Action<T>> listener in _listeners.ToList())
+            foreach (KeyValuePair<object, Action<float>> listener in _listeners.ToList())
             {
-                listener.Value(arg);
+                listener.Value(dt);
             }
         }
     }
 
-    public class CampaignEvent : CampaignEvent<object>
-    {
-        public void AddNonSerializedListener(object owner, Action action)
-        {
-            AddNonSerializedListener(owner, arg => action());
-        }
-
-        internal void Invoke()
-        {
-            Invoke(null);
-        }
-    }
-
-    /// <summary>
-    /// The current campaign's events; a new campaign starts with no listeners.
-    /// </summary>
     public class CampaignEvents
     {
-        internal readonly CampaignEvent<float> Tick = new CampaignEvent<float>();
+        internal readonly CampaignEvent Tick = new CampaignEvent();
         internal readonly CampaignEvent DailyTick = new CampaignEvent();
 
-        public static CampaignEvent<float> TickEvent => Campaign.Current.Events.Tick;
+        public static CampaignEvent TickEvent => Campaign.Current.Events.Tick;
         public static CampaignEvent DailyTickEvent => Campaign.Current.Events.DailyTick;
     }
 
@@ -130,9 +112,6 @@ namespace TaleWorlds.CampaignSystem
     {
         public Kingdom Kingdom { get; set; }
 
-        /// <summary>
-        /// The clan's kingdom, or the clan itself when it has none.
-        /// </summary>
         public IFaction MapFaction => (IFaction)Kingdom ?? this;
     }
 
@@ -219,64 +198,33 @@ namespace TaleWorlds.CampaignSystem
         public int Amount { get; set; }
     }
 
-    public class ItemRoster : IEnumerable<ItemRosterElement>
+    public class ItemRoster : List<ItemRosterElement>
     {
-        private readonly List<ItemRosterElement> _elements = new List<ItemRosterElement>();
-
         public ItemRoster()
         {
         }
 
-        public ItemRoster(ItemRoster other)
+        public ItemRoster(ItemRoster other) : base(other.Select(element => new ItemRosterElement(element.EquipmentElement.Item, element.Amount)))
         {
-            foreach (ItemRosterElement element in other)
-            {
-                _elements.Add(new ItemRosterElement(element.EquipmentElement.Item, element.Amount));
-            }
         }
 
-        public int Count => _elements.Count;
-
-        public ItemRosterElement this[int index] => _elements[index];
-
-        public void Remove(ItemRosterElement element)
-        {
-            _elements.Remove(element);
-        }
-
-        /// <summary>
-        /// Adds a new entry for an item the roster lacks; an entry that falls to 0 leaves it.
-        /// </summary>
         public void AddToCounts(ItemObject item, int number)
         {
-            ItemRosterElement element = _elements.Find(e => e.EquipmentElement.Item == item);
+            ItemRosterElement element = Find(e => e.EquipmentElement.Item == item);
             if (element == null)
             {
                 element = new ItemRosterElement(item, 0);
-                _elements.Add(element);
+                Add(element);
             }
 
             element.Amount += number;
             if (element.Amount <= 0)
             {
-                _elements.Remove(element);
+                Remove(element);
             }
-        }
-
-        public IEnumerator<ItemRosterElement> GetEnumerator()
-        {
-            return _elements.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
-    /// <summary>
-    /// Holds the one trade screen that can be open; the host moves items and closes it.
-    /// </summary>
     public static class InventoryManager
     {
         public enum InventoryCategoryType
@@ -287,7 +235,7 @@ namespace TaleWorlds.CampaignSystem
         private static Action _doneLogic;
 
         /// <summary>
-        /// The stock on offer while a trade screen is open, else null.
+        /// Null while no trade screen is open.
         /// </summary>
         public static ItemRoster TradeRoster { get; private set; }
 
@@ -298,8 +246,7 @@ namespace TaleWorlds.CampaignSystem
         }
 
         /// <summary>
-        /// Moves amount of the item with itemId from one roster to the other, as a drag on the
-        /// screen; false when the first holds fewer.
+        /// A drag on the trade screen; false when the first roster holds fewer.
         /// </summary>
         public static bool MoveItem(ItemRoster from, ItemRoster to, string itemId, int amount)
         {
@@ -315,15 +262,10 @@ namespace TaleWorlds.CampaignSystem
             return true;
         }
 
-        /// <summary>
-        /// Closes the open screen and runs the action it was opened with.
-        /// </summary>
         public static void CloseScreen()
         {
-            Action doneLogic = _doneLogic;
             TradeRoster = null;
-            _doneLogic = null;
-            doneLogic();
+            _doneLogic();
         }
     }
 }

@@ -14,20 +14,14 @@ namespace TaleWorlds.Core
 
     public class Game
     {
-        private Game(GameType gameType)
-        {
-            GameType = gameType;
-        }
-
-        public GameType GameType { get; }
+        public GameType GameType { get; private set; }
 
         /// <summary>
-        /// Starts a game of the given type with the given submodules, as the launcher does, and
-        /// gives the starter they were handed.
+        /// Starts a game as the launcher does; gives the starter that the submodules were handed.
         /// </summary>
         public static CampaignGameStarter Start(GameType gameType, params MBSubModuleBase[] subModules)
         {
-            Game game = new Game(gameType);
+            Game game = new Game { GameType = gameType };
             CampaignGameStarter starter = new CampaignGameStarter();
             foreach (MBSubModuleBase subModule in subModules)
             {

@@ -19,7 +19,6 @@ namespace TaleWorlds.CampaignSystem.GameMenus
 
         public enum LeaveType
         {
-            Default,
             Trade,
             Pillage
         }
@@ -39,18 +38,14 @@ namespace TaleWorlds.CampaignSystem.GameMenus
         public TextObject Text { get; }
 
         /// <summary>
-        /// Runs the condition as the menu is drawn: the arguments it left, or null when the option
-        /// is hidden.
+        /// Runs the condition as the menu is drawn; null when the option is hidden.
         /// </summary>
         public MenuCallbackArgs Show()
         {
             MenuCallbackArgs args = new MenuCallbackArgs();
-            return _condition == null || _condition(args) ? args : null;
+            return _condition(args) ? args : null;
         }
 
-        /// <summary>
-        /// Runs the consequence when the option is shown and enabled; false when it can't be picked.
-        /// </summary>
         public bool Pick()
         {
             MenuCallbackArgs args = Show();
@@ -59,7 +54,7 @@ namespace TaleWorlds.CampaignSystem.GameMenus
                 return false;
             }
 
-            _consequence?.Invoke(args);
+            _consequence(args);
             return true;
         }
     }
@@ -76,17 +71,11 @@ namespace TaleWorlds.CampaignSystem.GameMenus
         public string StringId { get; }
         public IReadOnlyList<GameMenuOption> MenuOptions => _options;
 
-        /// <summary>
-        /// Makes the menu with menuId the current one.
-        /// </summary>
         public static void SwitchToMenu(string menuId)
         {
             Campaign.Current.CurrentMenu = Campaign.Current.GameMenuManager.GetGameMenu(menuId);
         }
 
-        /// <summary>
-        /// Index -1 appends the option; any other puts it at that place.
-        /// </summary>
         internal void AddOption(string optionId, TextObject optionText, GameMenuOption.OnConditionDelegate condition, GameMenuOption.OnConsequenceDelegate consequence, int index, bool isLeave, bool isRepeatable, object relatedObject)
         {
             _options.Insert(index == -1 ? _options.Count : index, new GameMenuOption(optionId, optionText, condition, consequence));
@@ -102,11 +91,9 @@ namespace TaleWorlds.CampaignSystem.GameMenus
     {
         private readonly Dictionary<string, GameMenu> _gameMenus = new Dictionary<string, GameMenu>();
 
-        public GameMenu AddGameMenu(string menuId)
+        public void AddGameMenu(string menuId)
         {
-            GameMenu menu = new GameMenu(menuId);
-            _gameMenus[menuId] = menu;
-            return menu;
+            _gameMenus[menuId] = new GameMenu(menuId);
         }
 
         /// <summary>

@@ -3,9 +3,6 @@ using TaleWorlds.Core;
 
 namespace TaleWorlds.MountAndBlade
 {
-    /// <summary>
-    /// Base of every module's entry class; Game.Start calls it when a game begins.
-    /// </summary>
     public abstract class MBSubModuleBase
     {
         protected internal virtual void OnGameStart(Game game, IGameStarter gameStarterObject)
