@@ -249,6 +249,8 @@ namespace CampFollowers
                     {
                         item.Amount = 0;
                     }
+
+                    townItems[i] = item;
                 }
 
                 foreach (ItemRosterElement item in townItemsCopy)

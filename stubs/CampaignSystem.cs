@@ -186,7 +186,7 @@ namespace TaleWorlds.CampaignSystem
         }
     }
 
-    public class ItemRosterElement
+    public struct ItemRosterElement
     {
         public ItemRosterElement(ItemObject item, int amount)
         {
@@ -204,23 +204,23 @@ namespace TaleWorlds.CampaignSystem
         {
         }
 
-        public ItemRoster(ItemRoster other) : base(other.Select(element => new ItemRosterElement(element.EquipmentElement.Item, element.Amount)))
+        public ItemRoster(ItemRoster other) : base(other)
         {
         }
 
         public void AddToCounts(ItemObject item, int number)
         {
-            ItemRosterElement element = Find(e => e.EquipmentElement.Item == item);
-            if (element == null)
+            int index = FindIndex(e => e.EquipmentElement.Item == item);
+            if (index < 0)
             {
-                element = new ItemRosterElement(item, 0);
-                Add(element);
+                index = Count;
+                Add(new ItemRosterElement(item, 0));
             }
 
-            element.Amount += number;
-            if (element.Amount <= 0)
+            this[index] = new ItemRosterElement(item, this[index].Amount + number);
+            if (this[index].Amount <= 0)
             {
-                Remove(element);
+                RemoveAt(index);
             }
         }
     }
@@ -251,7 +251,7 @@ namespace TaleWorlds.CampaignSystem
         public static bool MoveItem(ItemRoster from, ItemRoster to, string itemId, int amount)
         {
             ItemRosterElement element = from.FirstOrDefault(e => e.EquipmentElement.Item.StringId == itemId);
-            if (element == null || amount <= 0 || element.Amount < amount)
+            if (amount <= 0 || element.Amount < amount)
             {
                 return false;
             }
