@@ -12,9 +12,9 @@ namespace CampFollowers
     /// </summary>
     internal class CampFollowersBehavior : CampaignBehaviorBase
     {
-        private bool loaded;
-        private bool loaded2;
-        private bool loaded3;
+        private bool encounterOptionAdded;
+        private bool siegeOptionAdded;
+        private bool armyWaitOptionsAdded;
         /// <summary>
         /// Set after one paid morale boost and cleared by the daily tick, so the service runs at
         /// most once per in-game day.
@@ -31,32 +31,32 @@ namespace CampFollowers
             // that succeeds; failures are swallowed and retried next tick.
             CampaignEvents.TickEvent.AddNonSerializedListener(this, dt =>
             {
-                if (!loaded)
+                if (!encounterOptionAdded)
                 {
                     try
                     {
                         // Index 0 puts the option at the top of the menu.
                         MyMenuHelper.AddGameMenuOption("join_encounter", "equipment_trader", "Equipment Trader", EquipmentTraderOnConditionJoinMenus, EquipmentTrade, index: 0);
 
-                        loaded = true;
+                        encounterOptionAdded = true;
                     }
                     catch (Exception)
                     {
                     }
                 }
-                if (!loaded2)
+                if (!siegeOptionAdded)
                 {
                     try
                     {
                         MyMenuHelper.AddGameMenuOption("join_siege_event", "equipment_trader", "Equipment Trader", EquipmentTraderOnConditionJoinMenus, EquipmentTrade, index: 0);
 
-                        loaded2 = true;
+                        siegeOptionAdded = true;
                     }
                     catch (Exception)
                     {
                     }
                 }
-                if (!loaded3)
+                if (!armyWaitOptionsAdded)
                 {
                     try
                     {
@@ -99,7 +99,7 @@ namespace CampFollowers
                             comeBackLater = true;
                         }, index: 0);
 
-                        loaded3 = true;
+                        armyWaitOptionsAdded = true;
                     }
                     catch (Exception)
                     {
@@ -107,7 +107,7 @@ namespace CampFollowers
                 }
 
                 // Retry on later ticks until all three menus have their options.
-                if (!loaded || !loaded2 || !loaded3)
+                if (!encounterOptionAdded || !siegeOptionAdded || !armyWaitOptionsAdded)
                 {
                     return;
                 }
