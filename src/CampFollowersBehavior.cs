@@ -215,37 +215,37 @@ namespace CampFollowers
                 for (int i = 0; i < townItems.Count; i++)
                 {
                     ItemRosterElement item = townItems[i];
-                    ItemObject item1 = item.EquipmentElement.Item;
+                    ItemObject itemObject = item.EquipmentElement.Item;
 
-                    bool flag = false;
-                    foreach (ItemRosterElement item2 in townItemsCopy)
+                    bool found = false;
+                    foreach (ItemRosterElement copyItem in townItemsCopy)
                     {
-                        if (item.EquipmentElement.Item == item2.EquipmentElement.Item)
+                        if (item.EquipmentElement.Item == copyItem.EquipmentElement.Item)
                         {
-                            // Excluded kinds never stay in the copy, so this branch adds to items
-                            // the copy cannot hold.
-                            if (item1.IsAnimal ||
-                                item1.IsTradeGood ||
-                                item1.IsFood)
+                            // Excluded kinds are only in the copy when the player sold them, so
+                            // that amount is added to the town's.
+                            if (itemObject.IsAnimal ||
+                                itemObject.IsTradeGood ||
+                                itemObject.IsFood)
                             {
-                                item.Amount += item2.Amount;
+                                item.Amount += copyItem.Amount;
                             }
-                            else if (item.Amount != item2.Amount)
+                            else if (item.Amount != copyItem.Amount)
                             {
-                                item.Amount = item2.Amount;
+                                item.Amount = copyItem.Amount;
                             }
 
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
 
                     // Equipment missing from the copy was sold out during trade, so its count goes
                     // to zero.
-                    if (!flag &&
-                        !item1.IsAnimal &&
-                        !item1.IsTradeGood &&
-                        !item1.IsFood)
+                    if (!found &&
+                        !itemObject.IsAnimal &&
+                        !itemObject.IsTradeGood &&
+                        !itemObject.IsFood)
                     {
                         item.Amount = 0;
                     }
@@ -255,18 +255,18 @@ namespace CampFollowers
 
                 foreach (ItemRosterElement item in townItemsCopy)
                 {
-                    bool flag = false;
+                    bool found = false;
                     foreach (ItemRosterElement itemRosterElement in townItems)
                     {
                         if (item.EquipmentElement.Item == itemRosterElement.EquipmentElement.Item)
                         {
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
 
                     // Items the player sold that the town lacked are added as new entries.
-                    if (!flag)
+                    if (!found)
                     {
                         townItems.AddToCounts(item.EquipmentElement.Item, item.Amount);
                     }
