@@ -56,22 +56,19 @@ namespace CampFollowers
                     continue;
                 }
 
-                bool f = false;
-                int i = 0;
+                bool found = false;
                 foreach (GameMenuOption gameMenuOption in g.MenuOptions.ToList())
                 {
                     if (gameMenuOption.IdString == optionId)
                     {
                         (typeof(GameMenu)).GetMethod("RemoveMenuOption", bindingFlags).Invoke(gameMenu.Value, new object[] { gameMenuOption });
 
-                        f = true;
+                        found = true;
                         break;
                     }
-
-                    i++;
                 }
 
-                if (f)
+                if (found)
                 {
                     break;
                 }
